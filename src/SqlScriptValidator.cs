@@ -96,7 +96,7 @@ namespace SQL_Check_in_and_Release_Utility
                                     if (isContainDesigningStatement == "create ")
                                     {
                                         isTampTableStarted = CheckTampTableStarted(currentLine);
-                                        isTableStarted = CheckTableStarted(currentLine);
+                                        isTableStarted = !isTampTableStarted && CheckTableStarted(currentLine);
                                     }
 
                                     // A nested create or alter inside a body is only checked when
