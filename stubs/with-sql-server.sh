@@ -56,7 +56,4 @@ mono "$work/stand-in/SqlServerStandIn.exe" 1433 &
 server_pid=$!
 for _ in $(seq 100); do (exec 3<>/dev/tcp/127.0.0.1/1433) 2>/dev/null && break; sleep 0.1; done
 
-set +e
 "$@"
-status=$?
-exit $status

@@ -42,6 +42,7 @@ namespace SqlServerStandIn
     {
         private const int PacketSize = 4096;
         private static readonly Regex ObjectStatement = new Regex(@"\b(create|drop)\s+(table|procedure|function|view)\s+([^\s(;]+)", RegexOptions.IgnoreCase);
+        private static readonly byte[] NoValue = BVarByte(new byte[0]);
         private static long lastTransactionId;
 
         private readonly TcpClient client;
@@ -70,7 +71,7 @@ namespace SqlServerStandIn
                         case 18: SendPreLogin(); break;
                         case 16: Login(message); break;
                         case 14: TransactionRequest(message); break;
-                        case 1: SqlBatch(Encoding.Unicode.GetString(message, AllHeadersLength(message), message.Length - AllHeadersLength(message))); break;
+                        case 1: SqlBatch(message); break;
                         default: Send(Done(0)); break;
                     }
                 }
@@ -164,7 +165,7 @@ namespace SqlServerStandIn
             byte[] loginAck = Concat(new byte[] { 1, 0x74, 0, 0, 4 }, serverName, new byte[] { 11, 0, 0, 0 });
             Send(Token(0xAD, loginAck),
                  EnvChange(1, BVarChar(database), BVarChar("master")),
-                 EnvChange(7, BVarByte(new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 }), BVarByte(new byte[0])),
+                 EnvChange(7, BVarByte(new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 }), NoValue),
                  EnvChange(4, BVarChar(PacketSize.ToString()), BVarChar(PacketSize.ToString())),
                  Done(0));
         }
@@ -172,7 +173,6 @@ namespace SqlServerStandIn
         /// <summary>Begin (5), commit (7) and rollback (8), after ALL_HEADERS.</summary>
         private void TransactionRequest(byte[] request)
         {
-            byte[] none = BVarByte(new byte[0]);
             switch (BitConverter.ToUInt16(request, AllHeadersLength(request)))
             {
                 case 5:
@@ -182,17 +182,17 @@ namespace SqlServerStandIn
                         transactionNames = new HashSet<string>(Program.Databases[database]);
                     }
                     transactionBatches = new List<string>();
-                    Send(EnvChange(8, BVarByte(transactionDescriptor), none), Done(0));
+                    Send(EnvChange(8, BVarByte(transactionDescriptor), NoValue), Done(0));
                     return;
                 case 7:
                     lock (Program.Databases)
                     {
                         Program.Databases[database] = transactionNames;
                     }
-                    EndTransaction("committed", 9, none);
+                    EndTransaction("committed", 9);
                     return;
                 case 8:
-                    EndTransaction("rolled back", 10, none);
+                    EndTransaction("rolled back", 10);
                     return;
                 default:
                     Send(Done(0));
@@ -200,21 +200,23 @@ namespace SqlServerStandIn
             }
         }
 
-        private void EndTransaction(string outcome, byte envChangeType, byte[] none)
+        private void EndTransaction(string outcome, byte envChangeType)
         {
             transactionBatches.ForEach(batch => Print(outcome, batch));
             byte[] descriptor = transactionDescriptor;
             transactionNames = null;
             transactionBatches = null;
-            Send(EnvChange(envChangeType, none, BVarByte(descriptor)), Done(0));
+            Send(EnvChange(envChangeType, NoValue, BVarByte(descriptor)), Done(0));
         }
 
         /// <summary>
         /// Applies the batch's creates and drops in order; a create of a name the database holds
         /// fails as SQL Server does. Outside a transaction the batch is committed at once.
         /// </summary>
-        private void SqlBatch(string batch)
+        private void SqlBatch(byte[] message)
         {
+            int textStart = AllHeadersLength(message);
+            string batch = Encoding.Unicode.GetString(message, textStart, message.Length - textStart);
             if (transactionNames != null)
             {
                 transactionBatches.Add(batch);
