@@ -50,7 +50,8 @@ namespace SQL_Check_in_and_Release_Utility
         {
             try
             {
-                var sr = new StreamReader(sqlFilePath);
+                using (var sr = new StreamReader(sqlFilePath))
+                {
                 string currentLine = sr.ReadLine();
                 currentLine = currentLine?.ToLower();
 
@@ -277,6 +278,7 @@ namespace SQL_Check_in_and_Release_Utility
                 {
                     return new SqlValidationResult { IsValid = true, ErrorList = new List<string>() };
                     }
+                }
 
                     
                 }

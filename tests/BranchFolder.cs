@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Xunit;
 
-// The helpers keep static state and name their temp folders by the second.
+// The helpers keep static state.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace SQL_Check_in_and_Release_Utility.Tests

@@ -14,6 +14,8 @@ namespace SQL_Check_in_and_Release_Utility.Tests
             using (BranchFolder branch = BranchFolder.WithGoodPatch())
             {
                 SqlPatchValidationHelper.ValidateSqlPatch(branch.Root, "1.0.0");
+                // A validated script is closed again, so it can be edited right after.
+                File.AppendAllText(Path.Combine(branch.DbUpgrade, "procedures/getcustomer.sql"), "\n");
 
                 branch.Script("data/customer.sql", "insert into customer values (1)\n")
                       .Manifest("1.0.1", "tables/customer.sql", "data/customer.sql");

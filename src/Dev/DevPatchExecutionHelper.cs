@@ -48,7 +48,7 @@ namespace SQL_Check_in_and_Release_Utility.Dev
                     // Each script runs in a single transaction, so a failing script rolls back
                     // alone while earlier scripts stay applied. That is why the message asks for
                     // the database to be restored.
-                    SQLDatabaseExecutor.ExecuteMultipleNonSelectInSingleTransaction(File.ReadAllText(Path.Combine(DBUpgradeFolderPath, script)), connectionString);
+                    SQLDatabaseExecutor.ExecuteMultipleNonSelectInSingleTransaction(File.ReadAllText(Path.Combine(DBUpgradeFolderPath, script.TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar))), connectionString);
                     resultDetail.Append($"Object: {script}{Environment.NewLine}Status : Success");
                     resultDetail.Append(Environment.NewLine);
                     resultDetail.Append("***********************************************************************");

@@ -48,8 +48,8 @@ namespace SQL_Check_in_and_Release_Utility.Dev
 
         private static void GenerateAndSaveFullPatchZip(string branchFolderPath, string version, string dbUpgradeDir, List<string> manifestObjectList)
         {
-            // The temporary folder is named by the current time down to the second.
-            string guidFolder = Path.Combine(Path.GetTempPath(), DateTime.Now.ToString("ddMMMyyyy_HHmmss"));
+            // The temporary folder is named by a new GUID.
+            string guidFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             string destPath = Path.Combine(guidFolder, version);
 
             try
@@ -117,7 +117,7 @@ namespace SQL_Check_in_and_Release_Utility.Dev
 
         private static void GenerateAndSaveDbUpgradeZip(string branchFolderPath, string version, string dbUpgradeDir, List<string> manifestObjectList, string manifestFilePath)
         {
-            string guidFolder = Path.Combine(Path.GetTempPath(), DateTime.Now.ToString("ddMMMyyyy_HHmmss"));
+            string guidFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             // The version folder is nested twice and the zip is built from the outer one, so for
             // "1.2.3" the archive holds a top folder "1.2.3" with the scripts and manifest inside.
             string destPath = Path.Combine(guidFolder, version, version);

@@ -9,9 +9,8 @@ namespace SQL_Check_in_and_Release_Utility.Support
     {
         public static void ExecuteZipFullPatch(string dbInstance,  string patchFilePath, string databaseName)
         {
-            // The folder name has second resolution, so two runs in the same second share it, and
-            // the later one's extraction can fail on existing files.
-            string extractPath = Path.Combine(Path.GetTempPath(), DateTime.Now.ToString("ddMMMyyyy_HHmmss"));
+            // A new GUID names the folder, so runs started in the same second do not share it.
+            string extractPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
           
 
             try
