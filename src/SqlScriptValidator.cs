@@ -70,7 +70,7 @@ namespace SQL_Check_in_and_Release_Utility
                     // Statements inside it are exempt from the go and dbo checks.
                     bool isDesignLoopingStarted = false;
 
-                    bool isTampTableStarted = false;
+                    bool isTempTableStarted = false;
 
                     bool isTableStarted = false;
 
@@ -96,8 +96,8 @@ namespace SQL_Check_in_and_Release_Utility
                                 {
                                     if (isContainDesigningStatement == "create ")
                                     {
-                                        isTampTableStarted = CheckTampTableStarted(currentLine);
-                                        isTableStarted = !isTampTableStarted && CheckTableStarted(currentLine);
+                                        isTempTableStarted = CheckTempTableStarted(currentLine);
+                                        isTableStarted = !isTempTableStarted && CheckTableStarted(currentLine);
                                     }
 
                                     // A nested create or alter inside a body is only checked when
@@ -146,7 +146,7 @@ namespace SQL_Check_in_and_Release_Utility
                             {
                                 if (isContainManipulationLine == "declare ")
                                 {
-                                    isTampTableStarted = CheckTampTableStarted(currentLine);
+                                    isTempTableStarted = CheckTempTableStarted(currentLine);
                             }
                             }
 
@@ -199,7 +199,7 @@ namespace SQL_Check_in_and_Release_Utility
 
                             // Inside a #temp table definition, varchar columns must set a
                             // collation so they compare with tempdb columns.
-                            if (isTampTableStarted)
+                            if (isTempTableStarted)
                             {
                             if (currentLine.Contains("varchar") && !currentLine.Contains("collate database_default"))
                             {
@@ -216,7 +216,7 @@ namespace SQL_Check_in_and_Release_Utility
                             // has both characters.
                             if (!currentLine.Contains("(") && currentLine.Contains(")"))
                             {
-                                isTampTableStarted = false;
+                                isTempTableStarted = false;
                             }
                         }
 
@@ -390,7 +390,7 @@ namespace SQL_Check_in_and_Release_Utility
             }
             return false;
         }
-        private bool CheckTampTableStarted(string line)
+        private bool CheckTempTableStarted(string line)
         {
             line = line.TrimStart();
             line = line.TrimEnd();
