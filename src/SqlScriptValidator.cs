@@ -23,7 +23,7 @@ namespace SQL_Check_in_and_Release_Utility
 
         private List<string> StructureList { get; set; }
 
-        private List<string> ErrrList { get; set; }
+        private List<string> ErrorList { get; set; }
 
         public SqlScriptValidator()
         {
@@ -38,7 +38,7 @@ namespace SQL_Check_in_and_Release_Utility
             // here but "alter table x" does.
             OtherOperationList = new List<string>() { "foreign key ", " table " };
             Oprationalreadyexist = new List<string>();
-            ErrrList = new List<string>();
+            ErrorList = new List<string>();
             StructureList = new List<string>() { "procedure", "function", "view" };
         }
 
@@ -113,7 +113,7 @@ namespace SQL_Check_in_and_Release_Utility
                                         // 1 always sets it.
                                         if ((linenumber > 1 && !goIsCalled && previouslinevalue.Trim() != "go"))
                                         {
-                                            ErrrList.Add($@"Line Number: { linenumber} Go not defined upon content { currentLine}");
+                                            ErrorList.Add($@"Line Number: { linenumber} Go not defined upon content { currentLine}");
                                         }
 
                                         Checkdbo(currentLine, linenumber);
@@ -135,7 +135,7 @@ namespace SQL_Check_in_and_Release_Utility
                                     !isDeclareCalled &&
                                     beginCount == 0)
                                 {
-                                    ErrrList.Add($@"Line Number: { linenumber} Go not defined upon content { currentLine}");
+                                    ErrorList.Add($@"Line Number: { linenumber} Go not defined upon content { currentLine}");
                                 }
 
                                 Checkdbo(currentLine, linenumber);
@@ -158,7 +158,7 @@ namespace SQL_Check_in_and_Release_Utility
 
                             if (currentLine.Contains("pivot"))
                             {
-                                ErrrList.Add($"Line Number: {linenumber} Pivot not allowed in sql 2005 which is defined at line {currentLine}");
+                                ErrorList.Add($"Line Number: {linenumber} Pivot not allowed in sql 2005 which is defined at line {currentLine}");
                             }
 
                             // Flags "declare @x int = 1" because inline initialisation is not
@@ -166,7 +166,7 @@ namespace SQL_Check_in_and_Release_Utility
                             // let through.
                             if ((currentLine.Contains("declare ") && (!currentLine.Contains("set ") && currentLine.Contains("="))))
                             {
-                                ErrrList.Add($"Line Number: {linenumber} Can not assign default value at line {currentLine}");
+                                ErrorList.Add($"Line Number: {linenumber} Can not assign default value at line {currentLine}");
                             }
 
 
@@ -184,17 +184,17 @@ namespace SQL_Check_in_and_Release_Utility
 
                             if (currentLine.Contains("sysdatetime()"))
                             {
-                                ErrrList.Add($"Line Number: {linenumber} SYSDatetime() not allowed in sql 2005 at line :{currentLine}");
+                                ErrorList.Add($"Line Number: {linenumber} SYSDatetime() not allowed in sql 2005 at line :{currentLine}");
                             }
 
                             if (currentLine.Contains("convert(date,"))
                             {
-                                ErrrList.Add($"Line Number: {linenumber} Date conversation not allowed in sql 2005 at line :{currentLine}");
+                                ErrorList.Add($"Line Number: {linenumber} Date conversation not allowed in sql 2005 at line :{currentLine}");
                             }
 
                             if (currentLine.Contains("convert(time,"))
                             {
-                                ErrrList.Add($"Line Number: {linenumber} time conversation not allowed in sql 2005 at line :{currentLine}");
+                                ErrorList.Add($"Line Number: {linenumber} time conversation not allowed in sql 2005 at line :{currentLine}");
                             }
 
                             // Inside a #temp table definition, varchar columns must set a
@@ -203,7 +203,7 @@ namespace SQL_Check_in_and_Release_Utility
                             {
                             if (currentLine.Contains("varchar") && !currentLine.Contains("collate database_default"))
                             {
-                                ErrrList.Add($"Line Number: {linenumber} Tamp table have varchar value but no 'collate DATABASE_DEFAULT' defined at line{currentLine}");
+                                ErrorList.Add($"Line Number: {linenumber} Tamp table have varchar value but no 'collate DATABASE_DEFAULT' defined at line{currentLine}");
                             }
 
                             if (currentLine.Contains("date") || currentLine.Contains("time"))
@@ -270,9 +270,9 @@ namespace SQL_Check_in_and_Release_Utility
                     }
                    
 
-                if (ErrrList.Count > 0)
+                if (ErrorList.Count > 0)
                 {
-                    return new SqlValidationResult { IsValid = false, ErrorList = ErrrList };
+                    return new SqlValidationResult { IsValid = false, ErrorList = ErrorList };
                 }
                 else
                 {
@@ -318,7 +318,7 @@ namespace SQL_Check_in_and_Release_Utility
                 }
                 else
                 {
-                    ErrrList.Add($"Line Number: {lineNumber} Procedure/Function exist twice in same patch at line:{line}");
+                    ErrorList.Add($"Line Number: {lineNumber} Procedure/Function exist twice in same patch at line:{line}");
                 }
             }
         }
@@ -335,12 +335,12 @@ namespace SQL_Check_in_and_Release_Utility
             bool isdatefound = datetimewords.Count() > 1 ? datetimewords[1] == "date," || datetimewords[1] == "date" : false;
             if (isdatefound)
             {
-                ErrrList.Add($"Line Number: {linenum} Date is not allowed in sql 2005 please change it to datetime datatype at line{line}");
+                ErrorList.Add($"Line Number: {linenum} Date is not allowed in sql 2005 please change it to datetime datatype at line{line}");
             }
             bool isTimefound = datetimewords.Count() > 1 ? datetimewords[1] == "time," || datetimewords[1] == "time" : false;
             if (isTimefound)
             {
-                ErrrList.Add($"Line Number: {linenum} time is not allowed in sql 2005 please change it to datetime datatype at line{line}");
+                ErrorList.Add($"Line Number: {linenum} time is not allowed in sql 2005 please change it to datetime datatype at line{line}");
             }
 
         }
@@ -356,7 +356,7 @@ namespace SQL_Check_in_and_Release_Utility
             {
                         if (!line.Contains("dbo.") && !line.Contains("[dbo]."))
                         {
-                            ErrrList.Add($"Line Number: {lineNumber} No dbo Statment writen in line {line}");
+                            ErrorList.Add($"Line Number: {lineNumber} No dbo Statment writen in line {line}");
                         }
                     }
                 }
