@@ -19,7 +19,7 @@ namespace SQL_Check_in_and_Release_Utility
         /// Procedure, function and view names already defined in this script, with dbo prefix and
         /// brackets stripped, used to report duplicates.
         /// </summary>
-        private List<string> Oprationalreadyexist { get; set; }
+        private List<string> DefinedObjectList { get; set; }
 
         private List<string> StructureList { get; set; }
 
@@ -37,7 +37,7 @@ namespace SQL_Check_in_and_Release_Utility
             // " table " needs spaces on both sides, so "create table" at line start does not match
             // here but "alter table x" does.
             OtherOperationList = new List<string>() { "foreign key ", " table " };
-            Oprationalreadyexist = new List<string>();
+            DefinedObjectList = new List<string>();
             ErrorList = new List<string>();
             StructureList = new List<string>() { "procedure", "function", "view" };
         }
@@ -311,10 +311,10 @@ namespace SQL_Check_in_and_Release_Utility
                 content = content.Replace("dbo.", "");
                 content = content.Replace("[", "");
                 content = content.Replace("]", "");
-                var isalreadyexist = Oprationalreadyexist.FirstOrDefault(item => item == content);
-                    if (string.IsNullOrEmpty(isalreadyexist))
+                var existingObject = DefinedObjectList.FirstOrDefault(item => item == content);
+                    if (string.IsNullOrEmpty(existingObject))
                 {
-                    Oprationalreadyexist.Add(content);
+                    DefinedObjectList.Add(content);
                 }
                 else
                 {
