@@ -81,20 +81,20 @@ namespace SQL_Check_in_and_Release_Utility
                         // the go check fail.
                         if (!string.IsNullOrEmpty(currentLine) && !currentLine.TrimEnd().StartsWith("--"))
                         {
-                            var isContainDesigningStatement =
+                            var designingOperation =
                                 DesigningOperationList.FirstOrDefault(x => currentLine.Contains(x));
-                            var isContainManipulationLine =
+                            var manipulationOperation =
                                 ManipulationOperationList.FirstOrDefault(x => currentLine.Contains(x));
-                            var isContainotherOperation =
+                            var otherOperation =
                                 OtherOperationList.FirstOrDefault(x => currentLine.Contains(x));
-                            if (!string.IsNullOrEmpty(isContainDesigningStatement))
+                            if (!string.IsNullOrEmpty(designingOperation))
                             {
                                 isDeclareCalled = false;
                                 // "drop ... constraint" lines are exempt from the go, duplicate
                                 // and dbo checks.
-                                if (isContainDesigningStatement != "drop " || !currentLine.Contains("constraint"))
+                                if (designingOperation != "drop " || !currentLine.Contains("constraint"))
                                 {
-                                    if (isContainDesigningStatement == "create ")
+                                    if (designingOperation == "create ")
                                     {
                                         isTempTableStarted = CheckTempTableStarted(currentLine);
                                         isTableStarted = !isTempTableStarted && CheckTableStarted(currentLine);
@@ -127,7 +127,7 @@ namespace SQL_Check_in_and_Release_Utility
                                 goIsCalled = false;
                             }
 
-                            if (!string.IsNullOrEmpty(isContainManipulationLine) && !isDesignLoopingStarted)
+                            if (!string.IsNullOrEmpty(manipulationOperation) && !isDesignLoopingStarted)
                             {
                                 // Inside a declare run or an open begin block, consecutive
                                 // statements may follow each other without go.
@@ -142,15 +142,15 @@ namespace SQL_Check_in_and_Release_Utility
                                 goIsCalled = false;
                             }
 
-                            if (!string.IsNullOrEmpty(isContainManipulationLine))
+                            if (!string.IsNullOrEmpty(manipulationOperation))
                             {
-                                if (isContainManipulationLine == "declare ")
+                                if (manipulationOperation == "declare ")
                                 {
                                     isTempTableStarted = CheckTempTableStarted(currentLine);
                             }
                             }
 
-                            if (!string.IsNullOrEmpty(isContainotherOperation) && !isDesignLoopingStarted)
+                            if (!string.IsNullOrEmpty(otherOperation) && !isDesignLoopingStarted)
                             {
                                 Checkdbo(currentLine, linenumber);
                         }
@@ -170,7 +170,7 @@ namespace SQL_Check_in_and_Release_Utility
                             }
 
 
-                            if (isContainManipulationLine == "declare " && !isDesignLoopingStarted)
+                            if (manipulationOperation == "declare " && !isDesignLoopingStarted)
                             {
                                 isDeclareCalled = true;
                             }
