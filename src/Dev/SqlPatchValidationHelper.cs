@@ -45,7 +45,7 @@ namespace SQL_Check_in_and_Release_Utility.Dev
                                                     .ToList();
 
                 // Leading-backslash entries are reported but still validated after trimming below.
-                manifestList.Where(obj => obj.StartsWith(@"\")).ToList().ForEach(x => { AppentErrorMessage(x, new List<string>() { @"Manifest object must not start with \." }); });
+                manifestList.Where(obj => obj.StartsWith(@"\")).ToList().ForEach(x => { AppendErrorMessage(x, new List<string>() { @"Manifest object must not start with \." }); });
 
                 // Backslashes are trimmed from both ends, so "\a.sql" and "a.sql" count as
                 // duplicates of each other.
@@ -54,7 +54,7 @@ namespace SQL_Check_in_and_Release_Utility.Dev
                 List<IGrouping<string, string>> duplicateRecord = filteredManifestList.GroupBy(x => x).Where(y => y.Count() > 1).ToList();
                 if (duplicateRecord.Any())
                 {
-                    duplicateRecord.ForEach(x => AppentErrorMessage(x.Key, new List<string>() { "Duplicate row in manifest file. Please remove redundent entry." }));
+                    duplicateRecord.ForEach(x => AppendErrorMessage(x.Key, new List<string>() { "Duplicate row in manifest file. Please remove redundent entry." }));
                 }
 
                 foreach (var script in filteredManifestList)
@@ -69,7 +69,7 @@ namespace SQL_Check_in_and_Release_Utility.Dev
                     string scriptPath = Path.Combine(DBUpgradeFolderPath, currentScript);
                     if (!File.Exists(scriptPath))
                     {
-                        AppentErrorMessage(script, new List<string>() { $"Corresponding file not found in file system. File expected at : {scriptPath}" });
+                        AppendErrorMessage(script, new List<string>() { $"Corresponding file not found in file system. File expected at : {scriptPath}" });
                         continue;
                     }
                     // A new validator per script, because one keeps defined-object names and
@@ -78,7 +78,7 @@ namespace SQL_Check_in_and_Release_Utility.Dev
                     SqlValidationResult sqlValidationResult = validator.ValidateSqlPatch(scriptPath);
                     if (!sqlValidationResult.IsValid)
                     {
-                        AppentErrorMessage(script, sqlValidationResult.ErrorList);
+                        AppendErrorMessage(script, sqlValidationResult.ErrorList);
                     }
                 }
 
@@ -119,7 +119,7 @@ namespace SQL_Check_in_and_Release_Utility.Dev
         /// A key's first list is stored as given and later lists are appended to it, so the
         /// caller's list instance becomes shared.
         /// </summary>
-        private static void AppentErrorMessage(string manifestObj, List<string> errList)
+        private static void AppendErrorMessage(string manifestObj, List<string> errList)
         {
             if (objectErrorDic.ContainsKey(manifestObj))
             {
