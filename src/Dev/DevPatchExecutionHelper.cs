@@ -73,9 +73,9 @@ namespace SQL_Check_in_and_Release_Utility.Dev
             }
         }
 
-        private static void InitialValidation(string connectionString, string branchFolderPath, string version)
+        private static void InitialValidation(string dbInstance, string branchFolderPath, string version)
         {
-            if ((string.IsNullOrWhiteSpace(connectionString) || string.IsNullOrWhiteSpace(connectionString.Trim())))
+            if ((string.IsNullOrWhiteSpace(dbInstance) || string.IsNullOrWhiteSpace(dbInstance.Trim())))
             {
                 throw new ApplicationException("Please provide database instance.");
             }
