@@ -69,7 +69,7 @@ namespace SQL_Check_in_and_Release_Utility.Dev
             }
             if (!isSuccessfull)
             {
-                throw new ApplicationException($"Error while executing patch. Please check details in result,  resolve the error, restore BlankDB and execute patch again.||{resultDetail.ToString()}"); ;
+                throw new ApplicationException($"Error while executing patch. Please check details in result,  resolve the error, restore BlankDB and execute patch again.||{resultDetail.ToString()}");
             }
         }
 
