@@ -74,7 +74,7 @@ namespace SQL_Check_in_and_Release_Utility.Dev
 
                     string srcFilePath = Path.Combine(dbUpgradeDir, item);
 
-                    allLines.AddRange(File.ReadAllLines(srcFilePath).ToList<string>());
+                    allLines.AddRange(File.ReadAllLines(srcFilePath));
                     // A blank line, GO and a blank line after each script end its batch, so the
                     // next script starts a new batch.
                     allLines.Add(string.Empty);
